@@ -10,7 +10,7 @@ namespace galsania
         private string NameChanged = "";
         public PhoneType PhoneType;
         public string ConfigName = "";
-        public string Host = "127.0.0.1";
+        public string Host = "http://127.0.0.1";
         public string DeviceName = "";
         public string Port = "4723";
         public string PlatformVersion = "";
@@ -44,6 +44,7 @@ namespace galsania
         public override void Execute(ActivityContext context)
         {
             ConnectActivity connectActivity = new ConnectActivity();
+            connectActivity.PhoneType = this.PhoneType;
             connectActivity.Host = context.ReplaceVar(this.Host);
             connectActivity.DeviceName = context.ReplaceVar(this.DeviceName);
             connectActivity.Port = context.ReplaceVar(this.Port);

@@ -9,7 +9,7 @@ namespace galsania
     {
         private string NameChanged = "检测手机元素是否存在";
         public string PhoneConfigName = "";
-        public string ElementBy = "id";
+        public string ElementBy = "Id";
         public string ElementData = "";
 
         public override string Name

@@ -11,7 +11,7 @@ namespace galsania
     {
         private string NameChanged = "元素取值";
         public string PhoneConfigName = "";
-        public string ElementBy = "id";
+        public string ElementBy = "Id";
         public string ElementData = "";
         public string Attribute = "";
         public string SaveVarName = "";

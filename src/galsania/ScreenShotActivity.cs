@@ -99,9 +99,9 @@ namespace galsania
                 throw new Exception("请指定保存文件路径变量");
             }
 
-            // Unless SaveToClipboard is set, the path variable must already be defined in the
-            // context when the flow is validated.
-            if (SaveToClipboard == false && context.ContainsStr(SaveFilePathVarName) == false)
+            // Unless UseTempPath is set, the path variable must already be defined in the context
+            // when the flow is validated.
+            if (UseTempPath == false && context.ContainsStr(SaveFilePathVarName) == false)
             {
                 throw new Exception("如果不使用临时路径保存图片则必须在保存文件路径里保存图片路径，请保证路径变量 [" + SaveFilePathVarName);
             }

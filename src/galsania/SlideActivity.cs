@@ -286,7 +286,7 @@ namespace galsania
 
                 if (string.IsNullOrEmpty(EndX))
                 {
-                    throw new Exception("结束坐标Y不能为空");
+                    throw new Exception("结束坐标X不能为空");
                 }
 
                 if (string.IsNullOrEmpty(EndY))

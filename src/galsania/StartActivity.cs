@@ -60,7 +60,7 @@ namespace galsania{
             }
             AppiumDriver<AppiumWebElement> driver = phone.driver;
 
-            if (phone.activity.PhoneType == phoneType.android)
+            if (phone.activity.PhoneType == PhoneType.Android)
             {  
                 // The "as" cast yields null if the driver is not an AndroidDriver, and the next
                 // member access would then throw.

@@ -89,7 +89,7 @@ namespace galsania{
                 throw new Exception("无法找到手机配置名称: " + PhoneConfigName);
 
             }
-            if (phone.activity.PhoneType != phoneType.android)
+            if (phone.activity.PhoneType != PhoneType.Android)
             {
                 API.WriteLog("当前手机类型不支持该功能");
                 return;

@@ -23,7 +23,7 @@ namespace galsania{
         /// <summary>
         /// 控件查找方式
         /// </summary>
-        public string ElementBy = "ID";
+        public string ElementBy = "Id";
 
         /// <summary>
         /// 控件查找值

@@ -5,7 +5,6 @@ using OpenQA.Selenium.Appium;
 using System.Diagnostics;
 using litsdk;
 using System.Windows.Forms;
-using OpenQA.Selenium.Appium.Windows;
 using System.IO;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Remote;
@@ -44,10 +43,10 @@ namespace galsania
         {
             AppiumOptions brow = new AppiumOptions();
             brow.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.DeviceName, ac.DeviceName);
-            brow.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.PlatformName, ac.PhoneType == ConnectType.Android ? "Android" : "iOS");
+            brow.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.PlatformName, ac.PhoneType == PhoneType.Android ? "Android" : "iOS");
             // PlatformName is set again in each branch to the same value as above; the later call
             // for the same capability overwrites the earlier one.
-            if (ac.PhoneType == ConnectType.Android)
+            if (ac.PhoneType == PhoneType.Android)
             {
                 brow.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.PlatformName, "Android");
                 brow.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.AutomationName, "UiAutomator2");
@@ -64,9 +63,14 @@ namespace galsania
             // between commands before the server closes it.
             brow.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.NewCommandTimeout, 4000);
             brow.AddAdditionalCapability("chromedriverExecutableDir", "False");
+            if (!string.IsNullOrEmpty(ac.AppPackage))
+            {
+                brow.AddAdditionalCapability("appPackage", ac.AppPackage);
+                brow.AddAdditionalCapability("appActivity", ac.AppActivity);
+            }
 
             AppiumDriver<AppiumWebElement> driver = null;
-            if (ac.PhoneType == ConnectType.Android)
+            if (ac.PhoneType == PhoneType.Android)
             {
                 driver = new OpenQA.Selenium.Appium.Android.AndroidDriver<AppiumWebElement>(new Uri(ac.Host + ":" + ac.Port + "/wd/hub"), brow);
             }
@@ -115,7 +119,7 @@ namespace galsania
         public string GetCurrentPackage()
         {
             // Package and activity exist only for Android sessions; iOS returns null.
-            if (activity.PhoneType == ConnectType.Android)
+            if (activity.PhoneType == PhoneType.Android)
             {
                 return ((OpenQA.Selenium.Appium.Android.AndroidDriver<AppiumWebElement>)driver).CurrentPackage;
             }
@@ -125,7 +129,7 @@ namespace galsania
         }
         public string GetCurrentActivity()
         {
-            if (activity.PhoneType == ConnectType.Android)
+            if (activity.PhoneType == PhoneType.Android)
             {
                 return ((OpenQA.Selenium.Appium.Android.AndroidDriver<AppiumWebElement>)driver).CurrentActivity;
             }
