@@ -17,7 +17,7 @@ class Program
         ActivityContext context = new ActivityContext();
         context.SetVarStr("用户名", "张三");
         context.SetVarStr("输入值", "");
-        context.SetVarStr("截图路径", Path.Combine(Path.GetTempPath(), "phone.png"));
+        context.SetVarStr("截图路径", Path.GetTempFileName());
 
         List<Activity> steps = new List<Activity>
         {
