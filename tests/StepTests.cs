@@ -130,8 +130,10 @@ namespace tests
             Context.SetVarStr("路径", Path.GetTempFileName());
             Run(new ScreenShotActivity { PhoneConfigName = Phone, SaveFilePathVarName = "路径" });
             using (Image shot = Image.FromFile(Context.GetStr("路径"))) Assert.Equal(new Size(1080, 1920), shot.Size);
-            Run(new ScreenShotActivity { PhoneConfigName = Phone, SaveFilePathVarName = "临时", UseTempPath = true, FullScreen = false, ElementData = "com.demo:id/login" });
+            Assert.False(System.Windows.Forms.Clipboard.ContainsImage());
+            Run(new ScreenShotActivity { PhoneConfigName = Phone, SaveFilePathVarName = "临时", UseTempPath = true, FullScreen = false, ElementData = "com.demo:id/login", SaveToClipboard = true });
             using (Image shot = Image.FromFile(Context.GetStr("临时"))) Assert.Equal(new Size(1000, 100), shot.Size);
+            Assert.True(System.Windows.Forms.Clipboard.ContainsImage());
         }
 
         [Theory]

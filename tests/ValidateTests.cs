@@ -48,7 +48,7 @@ namespace tests
             // the variable that must exist
             { new GetTextActivity { PhoneConfigName = P, ElementData = "x", Attribute = "text", SaveVarName = "无" }, "保存的元素值或者数组的名称不存在？这是什么情况啊无" },
             { new ClipboardActivity { PhoneConfigName = P, StrVarName = "无" }, Define.StrVar + "无" },
-            { new ScreenShotActivity { PhoneConfigName = P, SaveFilePathVarName = "无" }, "如果不使用临时路径保存图片则必须在保存文件路径里保存图片路径，请保证路径变量 [无" },
+            { new ScreenShotActivity { PhoneConfigName = P, SaveFilePathVarName = "无", SaveToClipboard = true }, "如果不使用临时路径保存图片则必须在保存文件路径里保存图片路径，请保证路径变量 [无" },
         };
 
         [Theory, MemberData(nameof(Refused))]

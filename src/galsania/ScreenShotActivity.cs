@@ -1,7 +1,9 @@
 using litsdk;
+using OpenQA.Selenium;
 using OpenQA.Selenium.Appium;
 using OpenQA.Selenium.Remote;
 using System;
+using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Windows.Forms;
@@ -60,7 +62,7 @@ namespace galsania
             // captured.
             if (FullScreen)
             {
-                ((RemoteWebDriver)driver).GetScreenshot().SaveAsFile(filePath);
+                ((RemoteWebDriver)driver).GetScreenshot().SaveAsFile(filePath, (ScreenshotImageFormat)Enum.Parse(typeof(ScreenshotImageFormat), ImageFormat, true));
             }
             else
             {
@@ -72,9 +74,15 @@ namespace galsania
                 {
                     throw new Exception(ElementBy + " : " + EleData + " 元素在页面上找不到");
                 }
-                ((RemoteWebElement)element).GetScreenshot().SaveAsFile(filePath);
+                ((RemoteWebElement)element).GetScreenshot().SaveAsFile(filePath, (ScreenshotImageFormat)Enum.Parse(typeof(ScreenshotImageFormat), ImageFormat, true));
             }
 
+            // SaveToClipboard also puts the saved image on the desktop clipboard; it is read into
+            // memory so the file is not held open.
+            if (SaveToClipboard)
+            {
+                Clipboard.SetImage(Image.FromStream(new MemoryStream(File.ReadAllBytes(filePath))));
+            }
 
             API.WriteLog("正在保存图片:" + filePath);
             return;
