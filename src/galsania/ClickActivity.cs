@@ -102,12 +102,12 @@ namespace galsania
                 int y = 0;
                 if (int.TryParse(strx, out x) == false)
                 {
-                    throw new Exception(string.Format(Define.ClickPosError, x, y));
+                    throw new Exception(string.Format(Define.ClickPosError, strx, stry));
                 }
 
                 if (int.TryParse(stry, out y) == false)
                 {
-                    throw new Exception(string.Format(Define.ClickPosError, x, y));
+                    throw new Exception(string.Format(Define.ClickPosError, strx, stry));
                 }
                 var action = new TouchAction(p.driver);
                 action.Tap(x, y).Perform();

@@ -78,9 +78,12 @@ namespace galsania
                                 {
                                     throw new Exception(string.Concat("变量", StrVarName, "指定的文件不存在：", img_to_phone));
                                 }
-                                // The image is read from disk here and handed to the driver for
-                                // upload to the phone clipboard.
-                                driverAndroid.SetClipboardImage(Image.FromFile(img_to_phone));
+                                // The image is read from disk here, handed to the driver for upload
+                                // to the phone clipboard, and released once it is sent.
+                                using (Image image_to_phone = Image.FromFile(img_to_phone))
+                                {
+                                    driverAndroid.SetClipboardImage(image_to_phone);
+                                }
                                 str = Define.OK_Phone_SetClipboardImg + img_to_phone;
                                 break;
                             }
@@ -144,7 +147,10 @@ namespace galsania
                                 {
                                     throw new Exception(string.Concat("变量", StrVarName, "指定的文件不存在：", img_to_phone));
                                 }
-                                driverios.SetClipboardImage(Image.FromFile(img_to_phone));
+                                using (Image image_to_phone = Image.FromFile(img_to_phone))
+                                {
+                                    driverios.SetClipboardImage(image_to_phone);
+                                }
                                 str = Define.OK_Phone_SetClipboardImg + img_to_phone;
                             }
                             break;

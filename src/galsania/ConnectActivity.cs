@@ -71,8 +71,7 @@ namespace galsania
                 activity = this
             });
             stopwatch.Stop();
-            // Elapsed.Seconds is only the seconds component, so a 75-second connect logs 15.
-            API.WriteLog(string.Format("名称为 {0} 手机，连接耗时 {1} 秒", (object)this.ConfigName, (object)stopwatch.Elapsed.Seconds));
+            API.WriteLog(string.Format("名称为 {0} 手机，连接耗时 {1} 秒", (object)this.ConfigName, (object)(int)stopwatch.Elapsed.TotalSeconds));
         }
 
         public override void ShowConfig()

@@ -145,8 +145,8 @@ namespace galsania
         public static AppiumWebElement GetWebElement(AppiumDriver<AppiumWebElement> driver, string by, string data)
         {
             AppiumWebElement r = null;
-            // Any lookup failure, including element not found, is swallowed, so callers get null
-            // rather than an exception; an unknown locator kind also yields null.
+            // Element not found is swallowed, so callers get null rather than an exception; an
+            // unknown locator kind also yields null. Other driver errors propagate.
             try
             {
                 switch (by)
@@ -186,7 +186,7 @@ namespace galsania
                 }
 
             }
-            catch
+            catch (NoSuchElementException)
             {
 
             }
@@ -196,7 +196,7 @@ namespace galsania
 
         public static List<AppiumWebElement> GetWebElements(AppiumDriver<AppiumWebElement> driver, string by, string data)
         {
-            // Unlike GetWebElement, driver errors propagate here, and an unknown locator kind
+            // Driver errors propagate here as in GetWebElement, and an unknown locator kind
             // returns null rather than an empty list.
             List<AppiumWebElement> r = null;
             switch (by)
