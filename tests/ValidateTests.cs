@@ -36,14 +36,14 @@ namespace tests
             { new StartActivity { AppPackage = "p", AppActivity = "a" }, "未设置机器配置名称" },
             { new TypeIntoActivity { ElementData = "x", TypeData = "t" }, "未选取配置名称" },
             // no element data
-            { new ClickActivity { PhoneConfigName = P }, Define.ClickError4 },
+            { new ClickActivity { PhoneConfigName = P }, Define.ElementDataEmpty },
             { new ExistActivity { PhoneConfigName = P }, "这个不能为空啊" },
             { new GetTextActivity { PhoneConfigName = P, Attribute = "text", SaveVarName = "值" }, "这个不能为空啊" },
             { new TypeIntoActivity { PhoneConfigName = P, TypeData = "t" }, "控件查找数据不能为空" },
             { new ScreenShotActivity { PhoneConfigName = P, SaveFilePathVarName = "值", FullScreen = false }, "控件截图必须填写查找内容" },
             { new SlideActivity { PhoneConfigName = P, FullScreen = false }, "控件滑动必须填写描述内容" },
             // coordinates, when they are used
-            { new ClickActivity { PhoneConfigName = P, ClickElement = false, ClickPosX = "1" }, Define.ClickError3 },
+            { new ClickActivity { PhoneConfigName = P, ClickElement = false, ClickPosX = "1" }, Define.ClickPosEmpty },
             { new SlideActivity { PhoneConfigName = P, Direct = false, StartX = "1", StartY = "1", EndY = "1" }, "结束坐标X不能为空" },
             // the variable that must exist
             { new GetTextActivity { PhoneConfigName = P, ElementData = "x", Attribute = "text", SaveVarName = "无" }, "保存的元素值或者数组的名称不存在？这是什么情况啊无" },

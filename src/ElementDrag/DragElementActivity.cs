@@ -5,17 +5,17 @@ namespace ElementDrag
 	[ActivityInfo(IsFront = false, IsWinForm = false, RefFile = "", Name = "元素拖动")]
 	internal class DragElementActivity : ProcessActivity
 	{
-		private string NameChanged = "元素拖动";
+		private string _name = "元素拖动";
 
 		public override string Name
 		{
 			get
 			{
-				return this.NameChanged;
+				return this._name;
 			}
 			set
 			{
-				this.NameChanged = value;
+				this._name = value;
 			}
 		}
 

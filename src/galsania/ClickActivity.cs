@@ -61,8 +61,8 @@ namespace galsania
             {
                 // Workflow variables inside ElementData are substituted first, so the lookup uses
                 // the resolved text, not the stored template.
-                string fbtext = context.ReplaceVar(ElementData);
-                var Ele = PhoneLoad.GetWebElement(p.driver, ElementBy, fbtext);
+                string elementData = context.ReplaceVar(ElementData);
+                var Ele = PhoneLoad.GetWebElement(p.driver, ElementBy, elementData);
                 if (Ele == null)
                 {
                     throw new Exception("未找到元素");
@@ -145,13 +145,13 @@ namespace galsania
 
             if (ClickElement)
             {
-                if (string.IsNullOrEmpty(ElementData)) throw new Exception(Define.ClickError4);
+                if (string.IsNullOrEmpty(ElementData)) throw new Exception(Define.ElementDataEmpty);
 
             }
             else
             {
-                if (string.IsNullOrEmpty(ClickPosX)) throw new Exception(Define.ClickError3);
-                if (string.IsNullOrEmpty(ClickPosY)) throw new Exception(Define.ClickError3);
+                if (string.IsNullOrEmpty(ClickPosX)) throw new Exception(Define.ClickPosEmpty);
+                if (string.IsNullOrEmpty(ClickPosY)) throw new Exception(Define.ClickPosEmpty);
             }
 
 

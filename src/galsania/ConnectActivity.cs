@@ -7,7 +7,7 @@ namespace galsania
     [ActivityInfo(Name = "连接手机", IsLinux = true, RefFile = "Appium.Net.dll,Castle.Core.dll,SeleniumExtras.PageObjects.dll,WebDriver.dll,WebDriver.Support.dll", Index = 0)]
     public class ConnectActivity : ProcessActivity
     {
-        private string NameChanged = "";
+        private string _name = "";
         public PhoneType PhoneType;
         public string ConfigName = "";
         public string Host = "http://127.0.0.1";
@@ -21,11 +21,11 @@ namespace galsania
         {
             get
             {
-                return this.NameChanged;
+                return this._name;
             }
             set
             {
-                this.NameChanged = value;
+                this._name = value;
             }
         }
 

@@ -12,8 +12,8 @@ namespace galsania
         public const string ClickTouch = "点击坐标({0},{1})成功";
         public const string ClickOK = "点击后等待{0}毫秒";
         public const string ClickPosError = "点击坐标无效({0},{1})";
-        public const string ClickError3 = "点击坐标不能为空";
-        public const string ClickError4 = "元素特征值不能为空";
+        public const string ClickPosEmpty = "点击坐标不能为空";
+        public const string ElementDataEmpty = "元素特征值不能为空";
         public const string StrVar = "变量不存在:";
         public const string OK_Phone_GetClipboardStr = "成功获取手机剪贴板文本:";
         public const string OK_Phone_SetClipboardStr = "成功设置手机剪贴板文本:";

@@ -7,7 +7,7 @@ namespace galsania
     [ActivityInfo(Name = "元素存在", IsLinux = true, RefFile = "Appium.Net.dll,Castle.Core.dll,SeleniumExtras.PageObjects.dll,WebDriver.dll,WebDriver.Support.dll", Index = 25)]
     public class ExistActivity : DecisionActivity
     {
-        private string NameChanged = "检测手机元素是否存在";
+        private string _name = "检测手机元素是否存在";
         public string PhoneConfigName = "";
         public string ElementBy = "Id";
         public string ElementData = "";
@@ -16,11 +16,11 @@ namespace galsania
         {
             get
             {
-                return this.NameChanged;
+                return this._name;
             }
             set
             {
-                this.NameChanged = value;
+                this._name = value;
             }
         }
 

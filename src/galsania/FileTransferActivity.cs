@@ -8,7 +8,7 @@ namespace galsania
     [ActivityInfo(Name = "文件互传", IsLinux = true, Index = 80)]
     public class FileTransferActivity : ProcessActivity
     {
-        private string NameChanged = "手机文件pc-手机传输";
+        private string _name = "手机文件pc-手机传输";
         public string PhoneConfigName = "";
         public bool Pc2Phone = true;
         public string PcPath = "";
@@ -18,11 +18,11 @@ namespace galsania
         {
             get
             {
-                return this.NameChanged;
+                return this._name;
             }
             set
             {
-                this.NameChanged = value;
+                this._name = value;
             }
         }
 
@@ -40,30 +40,30 @@ namespace galsania
         /// </summary>
         public override void Execute(ActivityContext context)
         {
-            string path1 = context.ReplaceVar(this.PcPath);
-            string path2 = context.ReplaceVar(this.PhonePath);
-            if (string.IsNullOrEmpty(path1))
+            string pcPath = context.ReplaceVar(this.PcPath);
+            string phonePath = context.ReplaceVar(this.PhonePath);
+            if (string.IsNullOrEmpty(pcPath))
                 throw new Exception("pc路径不能为空");
-            if (string.IsNullOrEmpty(path2))
+            if (string.IsNullOrEmpty(phonePath))
                 throw new Exception("手机路径不能为空");
             PhoneLoad phone = PhoneLoad.GetPhone(this.PhoneConfigName);
             if (phone == null)
                 throw new Exception("配置名称不存在 " + this.PhoneConfigName);
 
-            // Pc2Phone picks the direction: true pushes the PC file at path1 to path2 on the
-            // phone, false pulls path2 from the phone and writes it to path1.
+            // Pc2Phone picks the direction: true pushes the PC file at pcPath to phonePath on the
+            // phone, false pulls phonePath from the phone and writes it to pcPath.
             if (this.Pc2Phone)
             {
-                phone.driver.PushFile(path2, new FileInfo(path1));
-                API.WriteLog("成功将手机文件 " + path1 + " 传送到 " + path2);
+                phone.driver.PushFile(phonePath, new FileInfo(pcPath));
+                API.WriteLog("成功将手机文件 " + pcPath + " 传送到 " + phonePath);
             }
             else
             {
-                byte[] FileInfo = phone.driver.PullFile(path2);
+                byte[] fileBytes = phone.driver.PullFile(phonePath);
                 // WriteAllBytes creates or overwrites the PC file in full, so an existing file at
-                // path1 is replaced.
-                File.WriteAllBytes(path1, FileInfo);
-                API.WriteLog("成功将手机文件 " + path2 + " 传送到 " + path1);
+                // pcPath is replaced.
+                File.WriteAllBytes(pcPath, fileBytes);
+                API.WriteLog("成功将手机文件 " + phonePath + " 传送到 " + pcPath);
             }
         }
 

@@ -9,7 +9,7 @@ namespace galsania
     [ActivityInfo(Name = "手机取值", IsLinux = true, RefFile = "Appium.Net.dll,Castle.Core.dll,SeleniumExtras.PageObjects.dll,WebDriver.dll,WebDriver.Support.dll", Index = 6)]
     public class GetTextActivity : ProcessActivity
     {
-        private string NameChanged = "元素取值";
+        private string _name = "元素取值";
         public string PhoneConfigName = "";
         public string ElementBy = "Id";
         public string ElementData = "";
@@ -20,11 +20,11 @@ namespace galsania
         {
             get
             {
-                return this.NameChanged;
+                return this._name;
             }
             set
             {
-                this.NameChanged = value;
+                this._name = value;
             }
         }
 

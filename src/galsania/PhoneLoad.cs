@@ -41,42 +41,42 @@ namespace galsania
 
         internal static AppiumDriver<AppiumWebElement> CreateDriver(ConnectActivity ac)
         {
-            AppiumOptions brow = new AppiumOptions();
-            brow.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.DeviceName, ac.DeviceName);
-            brow.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.PlatformName, ac.PhoneType == PhoneType.Android ? "Android" : "iOS");
+            AppiumOptions options = new AppiumOptions();
+            options.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.DeviceName, ac.DeviceName);
+            options.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.PlatformName, ac.PhoneType == PhoneType.Android ? "Android" : "iOS");
             // PlatformName is set again in each branch to the same value as above; the later call
             // for the same capability overwrites the earlier one.
             if (ac.PhoneType == PhoneType.Android)
             {
-                brow.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.PlatformName, "Android");
-                brow.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.AutomationName, "UiAutomator2");
+                options.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.PlatformName, "Android");
+                options.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.AutomationName, "UiAutomator2");
             }
 
             else
             {
-                brow.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.AutomationName, "XCUITest");
-                brow.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.PlatformName, "iOS");
+                options.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.AutomationName, "XCUITest");
+                options.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.PlatformName, "iOS");
             }
-            brow.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.NoReset, "False");
-            brow.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.PlatformVersion, ac.PlatformVersion);
+            options.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.NoReset, "False");
+            options.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.PlatformVersion, ac.PlatformVersion);
             // Appium treats this value as seconds, so the session stays open for about 4000 s
             // between commands before the server closes it.
-            brow.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.NewCommandTimeout, 4000);
-            brow.AddAdditionalCapability("chromedriverExecutableDir", "False");
+            options.AddAdditionalCapability(OpenQA.Selenium.Appium.Enums.MobileCapabilityType.NewCommandTimeout, 4000);
+            options.AddAdditionalCapability("chromedriverExecutableDir", "False");
             if (!string.IsNullOrEmpty(ac.AppPackage))
             {
-                brow.AddAdditionalCapability("appPackage", ac.AppPackage);
-                brow.AddAdditionalCapability("appActivity", ac.AppActivity);
+                options.AddAdditionalCapability("appPackage", ac.AppPackage);
+                options.AddAdditionalCapability("appActivity", ac.AppActivity);
             }
 
             AppiumDriver<AppiumWebElement> driver = null;
             if (ac.PhoneType == PhoneType.Android)
             {
-                driver = new OpenQA.Selenium.Appium.Android.AndroidDriver<AppiumWebElement>(new Uri(ac.Host + ":" + ac.Port + "/wd/hub"), brow);
+                driver = new OpenQA.Selenium.Appium.Android.AndroidDriver<AppiumWebElement>(new Uri(ac.Host + ":" + ac.Port + "/wd/hub"), options);
             }
             else
             {
-                driver = new OpenQA.Selenium.Appium.iOS.IOSDriver<AppiumWebElement>(new Uri(ac.Host + ":" + ac.Port + "/wd/hub"), brow);
+                driver = new OpenQA.Selenium.Appium.iOS.IOSDriver<AppiumWebElement>(new Uri(ac.Host + ":" + ac.Port + "/wd/hub"), options);
 
             }
 
@@ -104,15 +104,15 @@ namespace galsania
         }
         public static void SetComboBox(ComboBox box)
         {
-            System.Collections.Generic.List<Activity> lis = API.GetDesignActivity(typeof(ConnectActivity).FullName);
+            System.Collections.Generic.List<Activity> activities = API.GetDesignActivity(typeof(ConnectActivity).FullName);
             ActivityContext context = API.GetDesignActivityContext();
-            foreach (var activity in lis)
+            foreach (var activity in activities)
             {
                 ConnectActivity ac = activity as ConnectActivity;
                 // Entries are shown after variable replacement, and duplicate resolved names
                 // appear once; the first item is selected whenever the box is not empty.
-                string le = context.ReplaceVar(ac.ConfigName);
-                if (!box.Items.Contains(le)) box.Items.Add(le);
+                string configName = context.ReplaceVar(ac.ConfigName);
+                if (!box.Items.Contains(configName)) box.Items.Add(configName);
             }
             if (box.Items.Count > 0) box.SelectedIndex = 0;
         }

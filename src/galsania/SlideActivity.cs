@@ -32,8 +32,8 @@ namespace galsania
 
         public override void Execute(ActivityContext context)
         {
-            PhoneLoad driver = PhoneLoad.GetPhone(PhoneConfigName);
-            if (driver == null)
+            PhoneLoad phone = PhoneLoad.GetPhone(PhoneConfigName);
+            if (phone == null)
             {
                 throw new Exception("找不到指定的手机连接,手机配置名:" + PhoneConfigName);
             }
@@ -54,7 +54,7 @@ namespace galsania
                 direction = "右";
             }
 
-            var action = new TouchAction(driver.driver);
+            var action = new TouchAction(phone.driver);
 
             Point start = new Point(0, 0);
             Point end = new Point(0, 0);
@@ -62,9 +62,9 @@ namespace galsania
 
             // Width and height both come from the window size; they are the bounds for full-screen
             // coordinates.
-            var size = driver.driver.Manage().Window.Size;
+            var size = phone.driver.Manage().Window.Size;
             int width = size.Width;
-            var wsize = ((RemoteWebDriver)driver.driver).Manage().Window.Size;
+            var wsize = ((RemoteWebDriver)phone.driver).Manage().Window.Size;
             int height = wsize.Height;
 
             // In full-screen mode coordinates are absolute screen positions; in control mode they
@@ -73,7 +73,7 @@ namespace galsania
             {
                 if (Direct)
                 {
-                    WaitPoint(width, height, SlideType, ref start, ref end);
+                    GetDirectionPoints(width, height, SlideType, ref start, ref end);
                     message = "手机全屏滑动 方向:" + direction;
                 }
                 else
@@ -137,7 +137,7 @@ namespace galsania
             else
             {
                 String EleData = (String)context.ReplaceVar(ElementData); //正确替换变量
-                var element = PhoneLoad.GetWebElement(driver.driver, ElementBy, EleData);
+                var element = PhoneLoad.GetWebElement(phone.driver, ElementBy, EleData);
                 if (element == null)
                 {
                     throw new Exception("找不到指定的控件");
@@ -151,7 +151,7 @@ namespace galsania
 
                 if (Direct)
                 {
-                    WaitPoint(width, height, SlideType, ref start, ref end);
+                    GetDirectionPoints(width, height, SlideType, ref start, ref end);
                     message = "手机控件滑动 方向:" + direction;
                 }
                 else
@@ -220,7 +220,7 @@ namespace galsania
         /// Computes a swipe across the middle line of an area, with endpoints one pixel inside the
         /// edges and the start moved inward by StartOffset percent.
         /// </summary>
-        private void WaitPoint(int width, int height, SlideType type, ref Point start, ref Point end)
+        private void GetDirectionPoints(int width, int height, SlideType type, ref Point start, ref Point end)
         {
             // Example: width 1080 with StartOffset 10 gives xOffset 108; a Left swipe then starts
             // at (1079 - 108 = 971, height/2) and ends at (1, height/2).

@@ -64,7 +64,7 @@ namespace galsania{
             {  
                 // The "as" cast yields null if the driver is not an AndroidDriver, and the next
                 // member access would then throw.
-                AndroidDriver<AppiumWebElement> ddd = (driver as AndroidDriver<AppiumWebElement>);
+                AndroidDriver<AppiumWebElement> androidDriver = (driver as AndroidDriver<AppiumWebElement>);
 
                 // Variable placeholders are resolved at run time, so the comparison below uses the
                 // resolved names rather than the configured text.
@@ -73,9 +73,9 @@ namespace galsania{
 
                 // Both package and activity must match to skip the launch; the same package on
                 // another activity still restarts at the requested one.
-                if (ddd.CurrentPackage == AppPackage_Var)
+                if (androidDriver.CurrentPackage == AppPackage_Var)
                 {
-                    if (((string)(ddd.CurrentActivity)) == activity)
+                    if (((string)(androidDriver.CurrentActivity)) == activity)
                     {
                         API.WriteLog("当前应用程序:" + AppPackage_Var + ", 活动：" + activity);
                         if (Sleep > 0)
@@ -90,7 +90,7 @@ namespace galsania{
                     
                 }
 
-                ddd.StartActivity(AppPackage_Var, activity, "", "", true);
+                androidDriver.StartActivity(AppPackage_Var, activity, "", "", true);
 
                 API.WriteLog("切换应用程序:" + AppPackage_Var + ", 活动：" + activity);
 
