@@ -46,7 +46,6 @@ namespace galsania
                 throw new Exception(Define.PhoneLoadError + PhoneConfigName);
             }
 
-            object driver = p.driver;
             // The platform comes from the loaded phone config. Any type other than Android or iOS
             // does nothing and logs an empty message.
             switch (p.activity.PhoneType)
@@ -54,7 +53,7 @@ namespace galsania
                 case PhoneType.Android:
                     // The stored driver has to be the Android driver typed on AppiumWebElement for
                     // the clipboard calls to reach it.
-                    AndroidDriver<OpenQA.Selenium.Appium.AppiumWebElement> driverAndroid = driver as AndroidDriver<OpenQA.Selenium.Appium.AppiumWebElement>;
+                    AndroidDriver<OpenQA.Selenium.Appium.AppiumWebElement> driverAndroid = p.driver as AndroidDriver<OpenQA.Selenium.Appium.AppiumWebElement>;
 
                     switch (this.ClipboardType)
                     {
@@ -125,7 +124,7 @@ namespace galsania
                 case PhoneType.IOS:
                     // Same rule as Android: the driver must be the iOS driver typed on
                     // AppiumWebElement.
-                    var driverios = driver as IOSDriver<OpenQA.Selenium.Appium.AppiumWebElement>;
+                    var driverios = p.driver as IOSDriver<OpenQA.Selenium.Appium.AppiumWebElement>;
                     switch (this.ClipboardType)
                     {
                         case ClipboardType.GetStrFromClipboard:

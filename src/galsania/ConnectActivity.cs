@@ -71,7 +71,7 @@ namespace galsania
                 activity = this
             });
             stopwatch.Stop();
-            API.WriteLog(string.Format("名称为 {0} 手机，连接耗时 {1} 秒", (object)this.ConfigName, (object)(int)stopwatch.Elapsed.TotalSeconds));
+            API.WriteLog(string.Format("名称为 {0} 手机，连接耗时 {1} 秒", this.ConfigName, (int)stopwatch.Elapsed.TotalSeconds));
         }
 
         public override void ShowConfig()

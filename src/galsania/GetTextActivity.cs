@@ -57,7 +57,7 @@ namespace galsania
                 string attribute = webElement.GetAttribute(this.Attribute);
                 context.SetVarStr(this.SaveVarName, attribute);
                 // The attribute can be null, so the logged length falls back to 0 in that case.
-                API.WriteLog(string.Format("获取的变量名称{0}，获取值的长度{1}", (object)this.SaveVarName, (object)(attribute == null ? 0 : attribute.Length)));
+                API.WriteLog(string.Format("获取的变量名称{0}，获取值的长度{1}", this.SaveVarName, (attribute == null ? 0 : attribute.Length)));
             }
             else
             {
@@ -68,7 +68,7 @@ namespace galsania
                 foreach (AppiumWebElement appiumWebElement in webElements)
                     stringList.Add(appiumWebElement.GetAttribute(this.Attribute));
                 context.SetVarList(this.SaveVarName, stringList);
-                API.WriteLog(string.Format("获取的变量名称{0}的列表，长度为 {1}", (object)this.SaveVarName, (object)stringList.Count));
+                API.WriteLog(string.Format("获取的变量名称{0}的列表，长度为 {1}", this.SaveVarName, stringList.Count));
             }
         }
 

@@ -7,7 +7,6 @@ using litsdk;
 using System.Windows.Forms;
 using System.IO;
 using OpenQA.Selenium;
-using OpenQA.Selenium.Remote;
 
 namespace galsania
 {
@@ -31,9 +30,9 @@ namespace galsania
             // up while the list is torn down; a Quit that throws leaves the list uncleared.
             lock (locker)
             {
-                foreach (var o in (phoneList))
+                foreach (var o in phoneList)
                 {
-                    ((RemoteWebDriver)o.driver).Quit();
+                    o.driver.Quit();
                 }
                 phoneList.Clear();
             }

@@ -1,7 +1,6 @@
 using litsdk;
 using OpenQA.Selenium;
 using OpenQA.Selenium.Appium;
-using OpenQA.Selenium.Remote;
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -62,7 +61,7 @@ namespace galsania
             // captured.
             if (FullScreen)
             {
-                ((RemoteWebDriver)driver).GetScreenshot().SaveAsFile(filePath, (ScreenshotImageFormat)Enum.Parse(typeof(ScreenshotImageFormat), ImageFormat, true));
+                driver.GetScreenshot().SaveAsFile(filePath, (ScreenshotImageFormat)Enum.Parse(typeof(ScreenshotImageFormat), ImageFormat, true));
             }
             else
             {
@@ -74,7 +73,7 @@ namespace galsania
                 {
                     throw new Exception(ElementBy + " : " + EleData + " 元素在页面上找不到");
                 }
-                ((RemoteWebElement)element).GetScreenshot().SaveAsFile(filePath, (ScreenshotImageFormat)Enum.Parse(typeof(ScreenshotImageFormat), ImageFormat, true));
+                element.GetScreenshot().SaveAsFile(filePath, (ScreenshotImageFormat)Enum.Parse(typeof(ScreenshotImageFormat), ImageFormat, true));
             }
 
             // SaveToClipboard also puts the saved image on the desktop clipboard; it is read into

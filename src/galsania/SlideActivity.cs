@@ -1,6 +1,5 @@
 using litsdk;
 using OpenQA.Selenium.Appium.MultiTouch;
-using OpenQA.Selenium.Remote;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -62,10 +61,8 @@ namespace galsania
 
             // Width and height both come from the window size; they are the bounds for full-screen
             // coordinates.
-            var size = phone.driver.Manage().Window.Size;
-            int width = size.Width;
-            var wsize = ((RemoteWebDriver)phone.driver).Manage().Window.Size;
-            int height = wsize.Height;
+            int width = phone.driver.Manage().Window.Size.Width;
+            int height = phone.driver.Manage().Window.Size.Height;
 
             // In full-screen mode coordinates are absolute screen positions; in control mode they
             // are offsets inside the control.
@@ -90,11 +87,11 @@ namespace galsania
                         throw new Exception("起始坐标无效 [" + StartX + "," + StartY + "," + EndX + "," + EndY);
                     }
 
-                    if (!int.TryParse((String)context.ReplaceVar(StartY), out startY))
+                    if (!int.TryParse(context.ReplaceVar(StartY), out startY))
                     {
                         throw new Exception("起始坐标无效 [" + StartX + "," + StartY + "," + EndX + "," + EndY);
                     }
-                    if (!int.TryParse((String)context.ReplaceVar(EndX), out endX))
+                    if (!int.TryParse(context.ReplaceVar(EndX), out endX))
                     {
                         throw new Exception("起始坐标无效 [" + StartX + "," + StartY + "," + EndX + "," + EndY);
                     }
@@ -136,7 +133,7 @@ namespace galsania
             }
             else
             {
-                String EleData = (String)context.ReplaceVar(ElementData); //正确替换变量
+                String EleData = context.ReplaceVar(ElementData); //正确替换变量
                 var element = PhoneLoad.GetWebElement(phone.driver, ElementBy, EleData);
                 if (element == null)
                 {
@@ -144,10 +141,8 @@ namespace galsania
                 }
                 // In control mode width and height are replaced by the control's own size, so
                 // direction points and clamping are relative to the control.
-                var rect = element.Rect;
-                width = rect.Width;
-                rect = element.Rect;
-                height = rect.Height;
+                width = element.Rect.Width;
+                height = element.Rect.Height;
 
                 if (Direct)
                 {
@@ -203,7 +198,7 @@ namespace galsania
 
                 // The coordinates are passed together with the element, so the driver treats them
                 // as positions relative to that control.
-                action.Press(element, (double)start.X, (double)start.Y).Wait(1000).MoveTo(element, (double)end.X, (double)end.Y).Release().Perform();
+                action.Press(element, start.X, start.Y).Wait(1000).MoveTo(element, end.X, end.Y).Release().Perform();
             }
             API.WriteLog(message);
 

@@ -64,7 +64,7 @@ namespace galsania{
             {  
                 // The "as" cast yields null if the driver is not an AndroidDriver, and the next
                 // member access would then throw.
-                AndroidDriver<AppiumWebElement> androidDriver = (driver as AndroidDriver<AppiumWebElement>);
+                AndroidDriver<AppiumWebElement> androidDriver = driver as AndroidDriver<AppiumWebElement>;
 
                 // Variable placeholders are resolved at run time, so the comparison below uses the
                 // resolved names rather than the configured text.
@@ -75,7 +75,7 @@ namespace galsania{
                 // another activity still restarts at the requested one.
                 if (androidDriver.CurrentPackage == AppPackage_Var)
                 {
-                    if (((string)(androidDriver.CurrentActivity)) == activity)
+                    if (androidDriver.CurrentActivity == activity)
                     {
                         API.WriteLog("当前应用程序:" + AppPackage_Var + ", 活动：" + activity);
                         if (Sleep > 0)

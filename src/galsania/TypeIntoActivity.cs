@@ -93,9 +93,7 @@ namespace galsania{
            
 
             string ElementData_Var = context.ReplaceVar(ElementData);
-            OpenQA.Selenium.Appium.AppiumWebElement element = null;
-
-            element = PhoneLoad.GetWebElement(phone.driver, ElementBy, ElementData_Var);
+            OpenQA.Selenium.Appium.AppiumWebElement element = PhoneLoad.GetWebElement(phone.driver, ElementBy, ElementData_Var);
 
           
             // The step stops here before clearing or typing, so no text is sent when the element
