@@ -57,7 +57,7 @@ namespace galsania
                 string attribute = webElement.GetAttribute(this.Attribute);
                 context.SetVarStr(this.SaveVarName, attribute);
                 // The attribute can be null, so the logged length falls back to 0 in that case.
-                API.WriteLog(string.Format("获取的变量名称{0}，获取值的长度{1}", this.SaveVarName, (attribute == null ? 0 : attribute.Length)));
+                API.WriteLog(string.Format("获取的变量名称{0}，获取值的长度{1}", this.SaveVarName, attribute == null ? 0 : attribute.Length));
             }
             else
             {
